@@ -99,10 +99,11 @@ namespace ArduinoProgrammer
 			while (!Directory.Exists(Path.Combine(stubs, "stubs"))) {
 				stubs = Path.GetDirectoryName(stubs.TrimEnd('/'));
 			}
+			stubs = Path.Combine(stubs, "stubs");
 			using (var form = new formArduinoProgrammer()) {
 				form.Controls["textBoxAVRDudePath"].Text = script;
 				form.Controls["textBoxHexFilePath"].Text = "my file.hex";
-				program(form, Path.Combine(stubs, "stubs") + ":" + Environment.GetEnvironmentVariable("PATH"));
+				program(form, stubs + ":" + Environment.GetEnvironmentVariable("PATH"));
 				for (int i = 0; i < 100 && !File.Exists(record); i++) {
 					Thread.Sleep(100);
 				}
