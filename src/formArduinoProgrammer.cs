@@ -82,10 +82,10 @@ namespace ArduinoProgrammer
 			
 			//configure process
 			process.StartInfo.FileName = "cmd"; //start command prompt
-			// The tool path and arguments are concatenated unquoted after /K, so a tool path
-			// containing spaces is split by cmd.
-			process.StartInfo.Arguments = "/K" + this.textBoxAVRDudePath.Text +  
-				" " + this.textBoxArguments.Text; //provide arguments
+			// The tool path is quoted so a path with spaces stays one word. The @ before it
+			// keeps cmd from stripping the first and the last quote of the line.
+			process.StartInfo.Arguments = "/K@\"" + this.textBoxAVRDudePath.Text +  
+				"\" " + this.textBoxArguments.Text; //provide arguments
 				//use /K rather than /C to keep console open
 			
 			//execute command
@@ -98,6 +98,9 @@ namespace ArduinoProgrammer
 				// them.
 				this.textBoxOutput.Text += "Error executing cmd: " + f.Message + Environment.NewLine + Environment.NewLine;
 			}
+			
+			//release process handle, cmd keeps running
+			process.Dispose();
 		}
 		
 		void onTextChangedTextBoxPort (object sender, EventArgs e) {

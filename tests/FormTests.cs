@@ -89,11 +89,12 @@ namespace ArduinoProgrammer
 		[Fact]
 		public void programRunsAvrdudeThroughCmd () {
 			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-			Directory.CreateDirectory(folder);
-			string script = Path.Combine(folder, "avrdude");
+			// the tool's folder has a space, as the standard programs folder has
+			string script = Path.Combine(folder, "my tools", "avrdude");
+			Directory.CreateDirectory(Path.GetDirectoryName(script));
 			string record = Path.Combine(folder, "words");
 			File.WriteAllText(script, "#!/bin/sh\nprintf '%s\\n' \"$@\" > " + record + ".part && mv " + record + ".part " + record + "\n");
-			System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
+			System.Diagnostics.Process.Start("chmod", "+x \"" + script + "\"").WaitForExit();
 			
 			string stubs = AppDomain.CurrentDomain.BaseDirectory;
 			while (!Directory.Exists(Path.Combine(stubs, "stubs"))) {
