@@ -76,7 +76,7 @@ namespace ArduinoProgrammer
 		/// <summary>
 		/// Program the arduino
 		/// </summary>
-		void onClickButtomProgram (object sender, EventArgs e) {
+		void onClickButtonProgram (object sender, EventArgs e) {
 			//create new process
 			System.Diagnostics.Process process = new System.Diagnostics.Process();
 			
@@ -215,7 +215,7 @@ namespace ArduinoProgrammer
 			this.buttonProgram.TabIndex = 2;
 			this.buttonProgram.Text = "Program";
 			this.buttonProgram.UseVisualStyleBackColor = true;
-			this.buttonProgram.Click += new System.EventHandler(this.onClickButtomProgram);
+			this.buttonProgram.Click += new System.EventHandler(this.onClickButtonProgram);
 			//
 			// labelHexFilePath
 			//
